@@ -213,8 +213,8 @@ namespace MXPM70_DVT
             comboDeviceType.SelectedIndex = 0;
 
             // The flag polling loop indexes this buffer by register offset from its start address.
-            // ReadAddresses fills it by reference.
-            ReadBuff = new byte[18];
+            // ReadAddresses fills it by reference. It holds the lane flags 134-152 of page 11h.
+            ReadBuff = new byte[19];
             // One array is shared by every FlagAsserted call. Dispatcher.Invoke is synchronous, so
             // the UI delegate has finished with it before the next call overwrites it.
             FlagParameters = new object[2];
@@ -425,7 +425,7 @@ namespace MXPM70_DVT
                     #region Flag changes Monitoring
                     //Access page 82
                     msaManager.I2CWrite(127, 0x11);
-                    //Read registers 134-151 sticky alarm/warning flags
+                    //Read registers 134-152 sticky alarm/warning flags
                     msaManager.ReadAddresses(134, 0, ref ReadBuff);
 
                     //strFlags_AlrmWrn_к
@@ -757,9 +757,8 @@ namespace MXPM70_DVT
                     bool inSequence = false;
                     for (j = 0; j < 128; j++)
                     {
-                        // isRO is indexed by j only (0..127). The same read-only pattern therefore
-                        // applies to every block in sequential mode.
-                        if (!isRO[j])
+                        // isRO is indexed by the row itself, as the data below is.
+                        if (!isRO[j + (128 * i)])
                         {
                             if (tmpSeqStartBufferPos == -1)
                             {
@@ -811,17 +810,16 @@ namespace MXPM70_DVT
                 // its own transfer and delay.
                 for (int i = 0; i < (128 * 5); i++)
                 {
+                    // The page is switched at the first row of every block after the first,
+                    // whether or not that row is writable.
+                    if (i % 128 == 0 && i != 0)
+                    {
+                        // Row 128*k selects page k-1. For example, row 256 selects page 1.
+                        msaManager.I2CWrite(127, (byte)((i / 128) - 1));
+                        System.Threading.Thread.Sleep(tmpDelay);
+                    }
                     if (!isRO[i])
                     {
-                        // The page is switched only at the first row of a block, and only when
-                        // that row is writable. A block whose first row is read-only keeps the
-                        // page selected earlier.
-                        if (i % 128 == 0 && i != 0)
-                        {
-                            // Row 128*k selects page k-1. For example, row 256 selects page 1.
-                            msaManager.I2CWrite(127, (byte)((i / 128) - 1));
-                            System.Threading.Thread.Sleep(tmpDelay);
-                        }
                         // Row i maps to address i below 128 and to (i % 128) + 128 above. For
                         // example, row 300 goes to address 172 on page 1.
                         msaManager.I2CWrite((byte)(i < 128 ? i : (i % 128) + 128), Byte.Parse(msaTable.msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber));
@@ -912,7 +910,7 @@ namespace MXPM70_DVT
         /// <returns></returns>
         public string calc_CheckSum128_221val()
         {
-            // A byte loop counter is enough here because the limit of 93 stays below 256.
+            // A byte loop counter is enough here because the limit of 94 stays below 256.
             byte X1;
             byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[96];
@@ -925,9 +923,9 @@ namespace MXPM70_DVT
                 msaManager.I2CRead(128 + buffPos).CopyTo(buffer, buffPos);
             }
 
-            // Buffer indices 0..92 are addresses 128..220 and are summed as plain integers. The
-            // largest sum is 93 × 255 = 23715, which fits in four hex digits.
-            for (X1 = 0; X1 < 93; X1++)
+            // Buffer indices 0..93 are addresses 128..221 and are summed as plain integers. The
+            // largest sum is 94 × 255 = 23970, which fits in four hex digits.
+            for (X1 = 0; X1 < 94; X1++)
             {
                 y = y + StringIntoValue(buffer[X1].ToString("X2"));
             }
@@ -1001,6 +999,11 @@ namespace MXPM70_DVT
         /// <param name="rate"></param>
         private void ControlSignal_OnRateChanged(I2CRate rate)
         {
+            if (!msaManager.IsConnected())
+            {
+                MessageBox.Show("Please connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             PauseMonitor();
             // The bus clock is changed only while the monitor thread is idle, so no transfer runs
             // across the rate switch.
@@ -1013,6 +1016,8 @@ namespace MXPM70_DVT
         /// <param name="name"></param>
         private void ControlSignal_OnSignalRefreshed(string name)
         {
+            // Opening the tab refreshes too, so without a device this returns quietly.
+            if (!msaManager.IsConnected()) { return; }
             PauseMonitor();
             // DeviceId 0 is OSFP and 1 is QSFP-DD, matching the combo index used to build the
             // manager. The two types use different ports and bit positions.
@@ -1131,6 +1136,11 @@ namespace MXPM70_DVT
         /// <param name="name"></param>
         private void ControlSignal_OnSignalChanged(string name)
         {
+            if (!msaManager.IsConnected())
+            {
+                MessageBox.Show("Please connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             PauseMonitor();
             switch (msaManager.DeviceId)
             {
@@ -1458,9 +1468,8 @@ namespace MXPM70_DVT
         /// <param name="e"></param>
         private void btnInitialize_Click(object sender, RoutedEventArgs e)
         {
-            // This checks the type combo, not the instance combo. An instance is still needed
-            // before Connect can target a board.
-            if (comboDeviceType.SelectedIndex < 0)
+            // An instance is needed before Connect can target a board.
+            if (comboDeviceInstance.SelectedIndex < 0)
             {
                 MessageBox.Show("Please select a USB instance.", "MXPM70", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -1515,10 +1524,14 @@ namespace MXPM70_DVT
                         btnInitialize.Content = "Disconnect";
                         //Monitor Thread
                         enableMonitor = true;
-                        // Each connect starts a new monitoring thread. Disconnect only clears
-                        // enableMonitor, so earlier threads keep looping idle.
-                        monitorThread = new System.Threading.Thread(() => Monitoring());
-                        monitorThread.Start();
+                        // The monitoring thread is started once. After a reconnect the running one
+                        // goes on, and its stale idle acknowledgement is cleared as on any resume.
+                        ResumeMonitor();
+                        if (monitorThread == null)
+                        {
+                            monitorThread = new System.Threading.Thread(() => Monitoring());
+                            monitorThread.Start();
+                        }
                     }
                     else
                     {
