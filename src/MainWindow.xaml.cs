@@ -110,12 +110,14 @@ namespace MXPM70_DVT
         private void PauseMonitor()
         {
             // When the monitor is already paused by the user, the thread is already idle, so the
-            // handshake is skipped.
-            if (!monitorIsPaused)
+            // handshake is skipped. Without a monitoring thread nobody would answer it.
+            if (!monitorIsPaused && monitorThread != null)
             {
                 // The monitoring thread checks this flag at the top of each loop and answers by
                 // setting threadIsSleep. No bus traffic from it may overlap the caller's own I2C
-                // access after this loop returns.
+                // access after this loop returns. A stale true is cleared first, so only a fresh
+                // acknowledgement ends the wait.
+                threadIsSleep = false;
                 requestSleep = true;
                 // The UI thread pumps the dispatcher while it waits. The monitoring thread updates
                 // controls through Dispatcher.Invoke, and a plain blocking wait here could keep it
@@ -136,9 +138,8 @@ namespace MXPM70_DVT
             if (!monitorIsPaused)
             {
                 requestSleep = false;
-                // The monitoring thread sets this flag itself. It is cleared here so that a later
-                // PauseMonitor waits for a fresh acknowledgement instead of returning at once on a
-                // stale true.
+                // The monitoring thread sets this flag itself. It is cleared here so that
+                // StopMonitor sees a running monitor.
                 threadIsSleep = false;
             }
         }
@@ -1455,9 +1456,16 @@ namespace MXPM70_DVT
             if (comboDeviceInstance.SelectedIndex > -1)
             {
                 btnInitialize.IsEnabled = true;
+                // A connected manager is disconnected before it is replaced, as the Disconnect
+                // button does, so its device is released.
+                if (msaManager.IsConnected() && msaManager.Disconnect())
+                {
+                    elps_connection.Fill = System.Windows.Media.Brushes.Red;
+                    btnInitialize.Content = "Initialize";
+                    enableMonitor = false;
+                }
                 // The device type index is cast straight to DEVICETYPE, so the combo order must
-                // stay OSFP then QSFP-DD. A new manager replaces the previous one without
-                // disconnecting it.
+                // stay OSFP then QSFP-DD.
                 msaManager = new MSAManager((DEVICETYPE)comboDeviceType.SelectedIndex, (ushort)comboDeviceInstance.SelectedValue);
             }
         }
@@ -1546,7 +1554,12 @@ namespace MXPM70_DVT
                 }
                 btnInitialize.IsEnabled = true;
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                // A failing device call is shown, and the button is enabled again.
+                btnInitialize.IsEnabled = true;
+                MessageBox.Show(ex.Message, "MXPM70", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         /// <summary>
         /// Dropdown for device instances
