@@ -424,12 +424,12 @@ namespace MXPM70_DVT
                     SetTextBoxt(monitorTab.txt_LaserTemp, "" + msaManager.SupplyVoltageMeasurements(22));
 
                     #region Flag changes Monitoring
-                    //Access page 82
+                    //Access page 11h
                     msaManager.I2CWrite(127, 0x11);
                     //Read registers 134-152 sticky alarm/warning flags
                     msaManager.ReadAddresses(134, 0, ref ReadBuff);
 
-                    //strFlags_AlrmWrn_к
+                    //strFlags_AlrmWrn_State_Changed
                     FlagAsserted(ref monitorTab.elps_sttch7, msaManager.IsBitSet(ReadBuff[0], BITS.BIT7));
                     // Each byte holds eight lanes. BIT7 drives the ellipse with suffix 7 down to
                     // BIT0 for suffix 0, and the same ordering is kept in every group below.
