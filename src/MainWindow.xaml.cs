@@ -912,10 +912,10 @@ namespace MXPM70_DVT
         public string calc_CheckSum128_221val()
         {
             // A byte loop counter is enough here because the limit of 94 stays below 256.
-            byte X1;
+            byte bytePos;
             byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[96];
-            int y = 0;
+            int sum = 0;
             msaManager.I2CWrite(127, 0x00);
 
             // Upper memory 128..223 on page 0 is read in three 32-byte chunks.
@@ -926,14 +926,14 @@ namespace MXPM70_DVT
 
             // Buffer indices 0..93 are addresses 128..221 and are summed as plain integers. The
             // largest sum is 94 × 255 = 23970, which fits in four hex digits.
-            for (X1 = 0; X1 < 94; X1++)
+            for (bytePos = 0; bytePos < 94; bytePos++)
             {
-                y = y + StringIntoValue(buffer[X1].ToString("X2"));
+                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
             }
 
             // Taking characters 2..3 of the four-digit hex keeps the low byte of the sum. For
             // example, a sum of 0x1A3C gives "3C".
-            return y.ToString("X4").Substring(2, 2);
+            return sum.ToString("X4").Substring(2, 2);
         }
         /// <summary>
         /// Calculate Check sum 130-254.
@@ -941,10 +941,10 @@ namespace MXPM70_DVT
         /// <returns></returns>
         public string calc_CheckSum130_254valPage01()
         {
-            byte X1;
+            byte bytePos;
             byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[128];
-            int y = 0;
+            int sum = 0;
             msaManager.I2CWrite(127, 0x01);
 
             // All 128 upper bytes of page 1 are read, addresses 128..255.
@@ -955,14 +955,14 @@ namespace MXPM70_DVT
 
             // Indices 2..126 are addresses 130..254, so the first two upper bytes and the stored
             // checksum at 255 are left out.
-            for (X1 = 0x02; X1 < 127; X1++)
+            for (bytePos = 0x02; bytePos < 127; bytePos++)
             {
-                y = y + StringIntoValue(buffer[X1].ToString("X2"));
+                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
             }
 
             // This is the low byte of the sum, as in the page 0 checksum. The largest sum is 125 ×
             // 255 = 31875, which is below 0x10000.
-            return y.ToString("X4").Substring(2, 2);
+            return sum.ToString("X4").Substring(2, 2);
         }
         /// <summary>
         /// ALternate Check sum 128-254.
@@ -970,10 +970,10 @@ namespace MXPM70_DVT
         /// <returns></returns>
         public string calc_CheckSum128_254valPage02()
         {
-            byte X1;
+            byte bytePos;
             byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[128];
-            int y = 0;
+            int sum = 0;
             msaManager.I2CWrite(127, 0x02);
 
             for (int buffPos = 0; buffPos < 128; buffPos += 32)
@@ -982,12 +982,12 @@ namespace MXPM70_DVT
             }
 
             // Indices 0..126 cover addresses 128..254. Only the checksum byte at 255 is excluded.
-            for (X1 = 0; X1 < 127; X1++)
+            for (bytePos = 0; bytePos < 127; bytePos++)
             {
-                y = y + StringIntoValue(buffer[X1].ToString("X2"));
+                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
             }
 
-            return y.ToString("X4").Substring(2, 2);
+            return sum.ToString("X4").Substring(2, 2);
         }
         #endregion
 
@@ -1173,23 +1173,23 @@ namespace MXPM70_DVT
                     break;
 
                 case 1: //QSFP-DD ======================================================
-                    int tmpPortsValue3 = msaManager.GetPort(1);
+                    int tmpPortsValue1 = msaManager.GetPort(1);
 
                     switch (name)
                     {
                         case "s_lpWn":
                             // The mask clears bit 11, the LPWn pin. The RSTn mask below clears bit
                             // 9.
-                            if (controlSignal.s_lpWn.Value == 0) { tmpPortsValue3 &= 0xF7FF; }
-                            else { tmpPortsValue3 |= 2048; }
+                            if (controlSignal.s_lpWn.Value == 0) { tmpPortsValue1 &= 0xF7FF; }
+                            else { tmpPortsValue1 |= 2048; }
                             break;
 
                         case "s_rstn":
-                            if (controlSignal.s_rstn.Value == 0) { tmpPortsValue3 &= 0xFDFF; }
-                            else { tmpPortsValue3 |= 512; }
+                            if (controlSignal.s_rstn.Value == 0) { tmpPortsValue1 &= 0xFDFF; }
+                            else { tmpPortsValue1 |= 512; }
                             break;
                     }
-                    msaManager.SetPort(1, tmpPortsValue3);
+                    msaManager.SetPort(1, tmpPortsValue1);
                     break;
             }
             ResumeMonitor();
@@ -1569,8 +1569,8 @@ namespace MXPM70_DVT
         private void comboDeviceInstance_DropDownOpened(object sender, EventArgs e)
         {
             // The buffer holds up to 32 instance ids, filled by the enumeration call.
-            ushort[] tmpCount = new ushort[32]; int inCmisCount = 0;
-            if (comboDeviceType.SelectedIndex > -1) { inCmisCount = CMISAPIWrapper.EnumerateDevices((DEVICETYPE)comboDeviceType.SelectedIndex, tmpCount); }
+            ushort[] instanceIds = new ushort[32]; int inCmisCount = 0;
+            if (comboDeviceType.SelectedIndex > -1) { inCmisCount = CMISAPIWrapper.EnumerateDevices((DEVICETYPE)comboDeviceType.SelectedIndex, instanceIds); }
 
             // The list is rebuilt only when the count changes. A swap of boards that keeps the
             // same count leaves the old ids listed.
@@ -1580,7 +1580,7 @@ namespace MXPM70_DVT
                 comboDeviceInstance.Items.Clear();
                 for (int k = 0; k < deviceCount; k++)
                 {
-                    comboDeviceInstance.Items.Add(tmpCount[k]);
+                    comboDeviceInstance.Items.Add(instanceIds[k]);
                 }
                 // This is true only when at least one board was found.
                 isDetectHwDone = !(deviceCount <= 0);
@@ -1596,9 +1596,9 @@ namespace MXPM70_DVT
         /// <param name="e"></param>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            ushort[] tmpCount = new ushort[32];
+            ushort[] instanceIds = new ushort[32];
             // At load time only QSFP-DD boards are enumerated, whatever the type combo shows.
-            int inCmisCount = CMISAPIWrapper.EnumerateDevices(DEVICETYPE.QDD, tmpCount);
+            int inCmisCount = CMISAPIWrapper.EnumerateDevices(DEVICETYPE.QDD, instanceIds);
 
             if (deviceCount != (ushort)inCmisCount)
             {
@@ -1606,7 +1606,7 @@ namespace MXPM70_DVT
                 comboDeviceInstance.Items.Clear();
                 for (int k = 0; k < deviceCount; k++)
                 {
-                    comboDeviceInstance.Items.Add(tmpCount[k]);
+                    comboDeviceInstance.Items.Add(instanceIds[k]);
                 }
                 isDetectHwDone = !(deviceCount <= 0);
                 comboDeviceInstance.SelectedIndex = 0;
