@@ -772,7 +772,7 @@ namespace MXPM70_DVT
                             {
                                 // The start address is the run's offset in the block plus 128,
                                 // because this block is written in upper memory.
-                                int actualAddress = tmpSeqStartBufferPos + (128);
+                                int actualAddress = tmpSeqStartBufferPos + 128;
                                 msaManager.I2CSequentialWrite(actualAddress, tmpWriteArray.ToArray());
                                 System.Threading.Thread.Sleep(80);
                                 tmpWriteArray = new List<byte>();
@@ -816,14 +816,14 @@ namespace MXPM70_DVT
                     if (i % 128 == 0 && i != 0)
                     {
                         // Row 128*k selects page k-1. For example, row 256 selects page 1.
-                        msaManager.I2CWrite(127, (byte)((i / 128) - 1));
+                        msaManager.I2CWrite(127, (i / 128) - 1);
                         System.Threading.Thread.Sleep(tmpDelay);
                     }
                     if (!isRO[i])
                     {
                         // Row i maps to address i below 128 and to (i % 128) + 128 above. For
                         // example, row 300 goes to address 172 on page 1.
-                        msaManager.I2CWrite((byte)(i < 128 ? i : (i % 128) + 128), Byte.Parse(msaTable.msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber));
+                        msaManager.I2CWrite(i < 128 ? i : (i % 128) + 128, Byte.Parse(msaTable.msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber));
                         System.Threading.Thread.Sleep(tmpDelay);
                     }
                 }
@@ -849,17 +849,15 @@ namespace MXPM70_DVT
 
             // Update optics
             byte[] singleByteArray;
-            uint temp32 = 0;
             int j;
             // This reads all 640 rows in 32-byte chunks, 20 reads in total, and switches the page
             // at the start of each 128-row block after the first.
             for (int i = 0; i < 128 * 5; i += 32)
             {
-                if (i % 128 == 0 && i != 0) { msaManager.I2CWrite(127, (byte)(i / 128) - 1); }
-                singleByteArray = new byte[32];
+                if (i % 128 == 0 && i != 0) { msaManager.I2CWrite(127, i / 128 - 1); }
                 // Chunks in upper blocks read from 128 + offset. For example, i = 160 reads
                 // address 160 on page 0.
-                singleByteArray = msaManager.I2CRead((byte)(i < 128 ? i : (i % 128) + 128));
+                singleByteArray = msaManager.I2CRead(i < 128 ? i : (i % 128) + 128);
                 for (j = 0; j < 32; j++)
                 {
                     // Column 1 holds the byte as two hex digits, column 2 its integer value and
@@ -874,7 +872,6 @@ namespace MXPM70_DVT
             // The grid is given a copy, so later edits to msaTable do not reach the displayed
             // source until the next refresh.
             msaTable.msaGrid.DataSource = msaTable.msaTable.Copy();
-            string strHexOut_x = "";
 
             //read the 60 bytes of checksum in page 0 - mandatory to perform the calc in the module
             msaTable.tb_CalculatedCheckSum128_222.Text = calc_CheckSum128_221val();
@@ -882,25 +879,18 @@ namespace MXPM70_DVT
             // previous helper may have left a different page active.
             msaManager.I2CWrite(127, 0);
             singleByteArray = msaManager.I2CRead(222);
-            strHexOut_x = singleByteArray[0].ToString("X2");
-            // The byte goes to hex text and back to a number, so temp32 equals singleByteArray[0].
-            temp32 = (uint)StringIntoValue(strHexOut_x);
-            msaTable.tb_StoredCheckSum128_222.Text = temp32.ToString("X2");
+            msaTable.tb_StoredCheckSum128_222.Text = singleByteArray[0].ToString("X2");
 
             msaTable.tb_CalculatedCheckSum128_254P1.Text = calc_CheckSum130_254valPage01();
             msaManager.I2CWrite(127, 1);
             // On pages 1 and 2 the stored checksum byte is address 255, after the summed range.
             singleByteArray = msaManager.I2CRead(255);
-            strHexOut_x = singleByteArray[0].ToString("X2");
-            temp32 = (uint)StringIntoValue(strHexOut_x);
-            msaTable.tb_StoredCheckSum128_254P1.Text = temp32.ToString("X2");
+            msaTable.tb_StoredCheckSum128_254P1.Text = singleByteArray[0].ToString("X2");
 
             msaTable.tb_CalculatedCheckSum128_254P2.Text = calc_CheckSum128_254valPage02();
             msaManager.I2CWrite(127, 2);
             singleByteArray = msaManager.I2CRead(255);
-            strHexOut_x = singleByteArray[0].ToString("X2");
-            temp32 = (uint)StringIntoValue(strHexOut_x);
-            msaTable.tb_StoredCheckSum128_254P2.Text = temp32.ToString("X2");
+            msaTable.tb_StoredCheckSum128_254P2.Text = singleByteArray[0].ToString("X2");
             ResumeMonitor();
         }
 
@@ -913,7 +903,6 @@ namespace MXPM70_DVT
         {
             // A byte loop counter is enough here because the limit of 94 stays below 256.
             byte bytePos;
-            byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[96];
             int sum = 0;
             msaManager.I2CWrite(127, 0x00);
@@ -928,7 +917,7 @@ namespace MXPM70_DVT
             // largest sum is 94 × 255 = 23970, which fits in four hex digits.
             for (bytePos = 0; bytePos < 94; bytePos++)
             {
-                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
+                sum = sum + buffer[bytePos];
             }
 
             // Taking characters 2..3 of the four-digit hex keeps the low byte of the sum. For
@@ -942,7 +931,6 @@ namespace MXPM70_DVT
         public string calc_CheckSum130_254valPage01()
         {
             byte bytePos;
-            byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[128];
             int sum = 0;
             msaManager.I2CWrite(127, 0x01);
@@ -957,7 +945,7 @@ namespace MXPM70_DVT
             // checksum at 255 are left out.
             for (bytePos = 0x02; bytePos < 127; bytePos++)
             {
-                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
+                sum = sum + buffer[bytePos];
             }
 
             // This is the low byte of the sum, as in the page 0 checksum. The largest sum is 125 ×
@@ -971,7 +959,6 @@ namespace MXPM70_DVT
         public string calc_CheckSum128_254valPage02()
         {
             byte bytePos;
-            byte[] singleByteArray = new byte[32];
             byte[] buffer = new byte[128];
             int sum = 0;
             msaManager.I2CWrite(127, 0x02);
@@ -984,7 +971,7 @@ namespace MXPM70_DVT
             // Indices 0..126 cover addresses 128..254. Only the checksum byte at 255 is excluded.
             for (bytePos = 0; bytePos < 127; bytePos++)
             {
-                sum = sum + StringIntoValue(buffer[bytePos].ToString("X2"));
+                sum = sum + buffer[bytePos];
             }
 
             return sum.ToString("X4").Substring(2, 2);
@@ -1209,9 +1196,8 @@ namespace MXPM70_DVT
                 return;
             }
             PauseMonitor();
-            // The read byte goes to hex text and back to an int, so the switch value equals the
-            // byte. Values above 3 leave the page radio buttons unchanged.
-            switch (int.Parse((msaManager.I2CRead(address))[0].ToString("X2"), System.Globalization.NumberStyles.HexNumber))
+            // Values above 3 leave the page radio buttons unchanged.
+            switch (msaManager.I2CRead(address)[0])
             {
                 case 0: i2cRW.rb_UpperPage00.IsChecked = true; break;
                 case 1: i2cRW.rb_UpperPage01.IsChecked = true; break;
@@ -1243,7 +1229,6 @@ namespace MXPM70_DVT
                 if (isSequential)
                 {
                     var singleByteArray = new List<byte>();
-                    singleByteArray = new List<byte>();
 
                     // A sequential write takes its start address from the first row only. Later
                     // rows are written to consecutive addresses whatever their address column
@@ -1301,7 +1286,6 @@ namespace MXPM70_DVT
                 return;
             }
             PauseMonitor();
-            var singleByteArray = new byte[1];
             // The range is inclusive. For example, addresses 10..12 read three bytes. An end below
             // the start is rejected.
             int subtraction = address[1] - address[0];
@@ -1318,11 +1302,11 @@ namespace MXPM70_DVT
                 // The page is reselected before every byte, so each read targets MemPage even if
                 // other traffic changed the page in between.
                 msaManager.I2CWrite(127, MemPage);
-                singleByteArray = msaManager.I2CRead(Convert.ToByte(selectedAddress));
+                var singleByteArray = msaManager.I2CRead(selectedAddress);
                 i2cRW.msaTableMultiRW.Rows.Add(new object[] {
                     selectedAddress,
                     (singleByteArray[0]).ToString("X2"),
-                    Convert.ToString(Convert.ToUInt32(singleByteArray[0]), 2).PadLeft(8, Convert.ToChar("0")),
+                    Convert.ToString(singleByteArray[0], 2).PadLeft(8, '0'),
                     Convert.ToChar(singleByteArray[0])
                 });
             }
@@ -1361,18 +1345,17 @@ namespace MXPM70_DVT
                 MessageBox.Show("Please connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Warning); return;
             }
             PauseMonitor();
-            var singleByteArray = new byte[1];
             msaManager.I2CWrite(127, MemPage);
             // The 100 ms waits around the read give the module time after the page switch and
             // before the UI is updated.
             System.Threading.Thread.Sleep(100);
-            singleByteArray = msaManager.I2CRead(address);
+            var singleByteArray = msaManager.I2CRead(address);
 
             System.Threading.Thread.Sleep(100);
             i2cRW.tb_SingleByteHexadecimal.Text = (singleByteArray[0]).ToString("X2");
             // The binary text is padded to 8 digits. For example, 0x05 becomes 00000101.
-            i2cRW.tb_SingleByteMEmoryContentbinary.Text = hex2binary(i2cRW.tb_SingleByteHexadecimal.Text).PadLeft(8, Convert.ToChar("0"));
-            Int32 temp32 = (Int32)(StringIntoValue(i2cRW.tb_SingleByteHexadecimal.Text));
+            i2cRW.tb_SingleByteMEmoryContentbinary.Text = hex2binary(i2cRW.tb_SingleByteHexadecimal.Text).PadLeft(8, '0');
+            Int32 temp32 = StringIntoValue(i2cRW.tb_SingleByteHexadecimal.Text);
             i2cRW.tb_SingleByteASCII.Text = Convert.ToChar(temp32).ToString();
             ResumeMonitor();
         }
